@@ -4,7 +4,6 @@ namespace McCUIMan
     using System.IO;
     using Autodesk.AutoCAD.ApplicationServices;
     using Autodesk.AutoCAD.Customization;
-    using Autodesk.AutoCAD.DatabaseServices;
     using Autodesk.AutoCAD.EditorInput;
     using Autodesk.AutoCAD.Runtime;
     using Microsoft.Win32;
