@@ -130,10 +130,7 @@ namespace Autodesk.AutoCAD.Customization
         internal ToolbarCollection(MenuGroup group) { this.group = group; }
 
         public Toolbar FindToolbarWithName(string name)
-        {
-            XElement toolbar = group.Xml.Elements("Toolbar").FirstOrDefault(t => (string)t.Attribute("Name") == name);
-            return toolbar == null ? null : new Toolbar(toolbar);
-        }
+            => group.Xml.Elements("Toolbar").Select(t => new Toolbar(t)).FirstOrDefault(t => t.Name == name);
     }
 
     public class Toolbar : MenuElement
