@@ -140,6 +140,7 @@ namespace McCUIMan
             }
             
             // Unload the menu files, then load them again
+            Object filedia = Application.GetSystemVariable("FILEDIA");
             Application.SetSystemVariable("FILEDIA",(Object) 0);
             for (int ii = 0; ii < i; ii++)
             {
@@ -164,7 +165,7 @@ namespace McCUIMan
 
             // Restore FILEDIA and show the toolbar with the matching toolbar command
             doc.SendStringToExecute(
-                "_filedia 1 "+
+                "_filedia " + filedia + " "+
                 ((cuiFile.Equals("spds_menu",StringComparison.CurrentCultureIgnoreCase))?"sp":"mc")+
                 "Toolbar \"" + toolbarName + "\" ", false, false, false);
         }

@@ -19,7 +19,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public static class Application
     {
-        static readonly Dictionary<string, object> variables = new(StringComparer.OrdinalIgnoreCase);
+        // FILEDIA starts at 1, its default in AutoCAD.
+        static readonly Dictionary<string, object> variables = new(StringComparer.OrdinalIgnoreCase) { ["FILEDIA"] = 1 };
         public static DocumentCollection DocumentManager { get; } = new();
         public static object GetSystemVariable(string name) => variables.GetValueOrDefault(name);
         public static void SetSystemVariable(string name, object value) => variables[name] = value;

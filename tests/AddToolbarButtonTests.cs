@@ -19,6 +19,7 @@ public class AddToolbarButtonTests : IDisposable
         foreach (string partial in new[] { "mc_menu.cui", "spds_menu.cui", "sub/mc_menu.cui" })
             File.WriteAllText(Path.Combine(dir, partial), "<Cui />");
         Application.SetSystemVariable("MENUNAME", Path.Combine(dir, "main"));
+        Application.SetSystemVariable("FILEDIA", 1);
     }
 
     public void Dispose() => Directory.Delete(dir, true);
@@ -59,6 +60,7 @@ public class AddToolbarButtonTests : IDisposable
     public void SecondButtonReusesToolbarAndMacroGroup()
     {
         Run("Tools\nLine\n_line\nspds_menu\n");
+        Application.SetSystemVariable("FILEDIA", 1); // as the queued _filedia would have set it
         string[] queued = Run("Tools\nArc\n_arc\nspds_menu\n");
 
         Assert.Equal("_filedia 1 spToolbar \"Tools\" ", queued[^1]);
