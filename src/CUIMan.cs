@@ -15,7 +15,7 @@ namespace McCUIMan
         {
             string toolbarName;
             string buttonName;
-            string tipt;
+            string macroCommand;
 
             PromptResult pr;
             pr = Application.DocumentManager.MdiActiveDocument.Editor.GetString("");
@@ -36,7 +36,7 @@ namespace McCUIMan
             if (pr.Status != PromptStatus.OK || pr.StringResult.Length == 0)
                 return;
 
-            tipt = pr.StringResult;
+            macroCommand = pr.StringResult;
 
             pr = Application.DocumentManager.MdiActiveDocument.Editor.GetString("");
             if (pr.Status != PromptStatus.OK || pr.StringResult.Length == 0)
@@ -102,7 +102,7 @@ namespace McCUIMan
             // Add a toolbar button to the toolbar,
             // backed by a macro in the toolbar's macro group.
             MenuMacro mm = new MenuMacro(mg, buttonName,
-                tipt, buttonName);
+                macroCommand, buttonName);
 
             ToolbarButton tbutt =
                 new ToolbarButton(pToolBar, -1);
