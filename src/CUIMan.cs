@@ -11,7 +11,7 @@ namespace McCUIMan
     public class CUIMan
     {
         [CommandMethod("csAddToolbarButton")]
-        public void addToolbar()
+        public void addToolbarButton()
         {
             string toolbarName;
             string buttonName;

@@ -29,7 +29,7 @@ public class AddToolbarButtonTests : IDisposable
         Console.SetIn(new StringReader(answers));
         var output = new StringWriter();
         Console.SetOut(output);
-        new CUIMan().addToolbar();
+        new CUIMan().addToolbarButton();
         return output.ToString().Split(Environment.NewLine)[..^1];
     }
 
