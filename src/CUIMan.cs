@@ -6,7 +6,6 @@ namespace McCUIMan
     using Autodesk.AutoCAD.Customization;
     using Autodesk.AutoCAD.EditorInput;
     using Autodesk.AutoCAD.Runtime;
-    using Microsoft.Win32;
     
     public class CUIMan
     {
@@ -55,7 +54,7 @@ namespace McCUIMan
             CustomizationSection pcs = null;
             foreach (string pcui in menuFilecs.PartialCuiFiles)
             {
-                if (System.IO.File.Exists(pcui))
+                if (File.Exists(pcui))
                 {
                     CustomizationSection partcs = new CustomizationSection(pcui);
                     // The match is by base name and ignores case. The first partial that matches
@@ -141,7 +140,7 @@ namespace McCUIMan
             
             // Unload the menu files, then load them again
             Object filedia = Application.GetSystemVariable("FILEDIA");
-            Application.SetSystemVariable("FILEDIA",(Object) 0);
+            Application.SetSystemVariable("FILEDIA", 0);
             for (int ii = 0; ii < i; ii++)
             {
                 // These commands are only queued and run after this method returns, in the order
@@ -161,10 +160,8 @@ namespace McCUIMan
                     "_cuiload " + pcsNew[ii].CUIFileBaseName + " ", false, false, false);
             }
             
-            Document doc = Application.DocumentManager.MdiActiveDocument;
-
             // Restore FILEDIA and show the toolbar with the matching toolbar command
-            doc.SendStringToExecute(
+            Application.DocumentManager.MdiActiveDocument.SendStringToExecute(
                 "_filedia " + filedia + " "+
                 ((cuiFile.Equals("spds_menu",StringComparison.CurrentCultureIgnoreCase))?"sp":"mc")+
                 "Toolbar \"" + toolbarName + "\" ", false, false, false);
